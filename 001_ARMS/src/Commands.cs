@@ -165,6 +165,7 @@ namespace ARMS
                 if (receivedBytes.Length > 0)
                 {
                     receivedMessage = Encoding.ASCII.GetString(receivedBytes);
+                    Global.RECEIVE_DATA = receivedMessage;
                 }
 
             }
@@ -172,8 +173,8 @@ namespace ARMS
 
         public int send(string data)
         {
-            IPAddress iPAddress = IPAddress.Parse("192.168.1.67");
-            IPEndPoint iPEndPoint = new IPEndPoint(iPAddress, 2001);
+            IPAddress iPAddress = IPAddress.Parse(Global.IPAddress);
+            IPEndPoint iPEndPoint = new IPEndPoint(iPAddress, Global.PortNo);
 
             Byte[] dataGRAM = System.Text.Encoding.ASCII.GetBytes(data);
 

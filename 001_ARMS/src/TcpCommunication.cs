@@ -64,10 +64,13 @@ namespace ARMS
                 foreach (var item in CmdStr)
                 {
                     var status = Connect(Global.IPAddress, Global.PortNo, CommandRespTime + 200);
-                    cnt++;
+                    var OutData = string.Empty;
+                    if (status && NewSendCommand(item, CommandRespTime, null, ref OutData, false) == 1)
+                        cnt++;
                 }
 
                 Disconnect();
+                Msg = cnt == CmdStr.Length;
             }
 
             return Msg;

@@ -82,12 +82,12 @@ namespace Loging
                     sw.Flush();
                     sw.Close();
 
-                    if (SwLogLevel >= loglevel) System.IO.File.AppendAllText(" " + FilePath + " ", LogStr + System.Environment.NewLine);
+                    if (SwLogLevel >= loglevel) System.IO.File.AppendAllText(FilePath, LogStr + System.Environment.NewLine);
 
                     return 0;
                 }
 
-                if (SwLogLevel >= loglevel) System.IO.File.AppendAllText(" " + FilePath + " ", LogStr + System.Environment.NewLine);
+                if (SwLogLevel >= loglevel) System.IO.File.AppendAllText(FilePath, LogStr + System.Environment.NewLine);
                 return 0;
             }
             catch (System.Exception)
