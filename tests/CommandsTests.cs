@@ -36,9 +36,7 @@ namespace ARMS.Tests
         [InlineData("$1E,", false)]
         public void SendCommandGivesReplyAndFailsOnErrorReply(string reply, bool expected)
         {
-            TcpListener listener = Peer.Listen();
-            Global.IPAddress = "127.0.0.1";
-            Global.PortNo = Peer.Port(listener);
+            TcpListener listener = Peer.ListenAsController();
             var peer = Peer.Answer(listener, reply);
             Assert.Equal(expected, commands.SendCommand("$1W,"));
             Assert.Equal("$1W,", Encoding.ASCII.GetString(peer.Result));
@@ -50,7 +48,7 @@ namespace ARMS.Tests
         public void SendCommandWithNothingListeningFails()
         {
             Global.IPAddress = "127.0.0.1";
-            Global.PortNo = FirmwareUpgradeTests.FreePort();
+            Global.PortNo = Peer.FreePort();
             Assert.False(commands.SendCommand("$1W,"));
         }
 

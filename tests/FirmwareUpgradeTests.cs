@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Windows.Forms;
 using ARMS;
@@ -16,15 +15,6 @@ namespace ARMS.Tests
         internal static T Find<T>(Form form, string name) where T : Control
         {
             return (T)form.Controls.Find(name, true)[0];
-        }
-
-        internal static int FreePort()
-        {
-            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
         }
 
         internal static string[] Status(Form form)
@@ -53,7 +43,7 @@ namespace ARMS.Tests
             {
                 form.Show();
                 Find<TextBox>(form, "txtIPAddress").Text = "127.0.0.1";
-                Find<TextBox>(form, "txtPortNo").Text = FreePort().ToString();
+                Find<TextBox>(form, "txtPortNo").Text = Peer.FreePort().ToString();
                 Find<Button>(form, "btnSend").PerformClick();
                 Assert.Contains(Status(form), line => line.Contains("Get Version failed: code 1"));
             }

@@ -24,6 +24,24 @@ namespace ARMS.Tests
             return ((IPEndPoint)listener.LocalEndpoint).Port;
         }
 
+        internal static int FreePort()
+        {
+            TcpListener listener = Listen();
+            listener.Stop();
+            return Port(listener);
+        }
+
+        /// <summary>
+        /// A listener whose address and port are set in Global.IPAddress and Global.PortNo.
+        /// </summary>
+        internal static TcpListener ListenAsController()
+        {
+            TcpListener listener = Listen();
+            ARMS.Global.IPAddress = "127.0.0.1";
+            ARMS.Global.PortNo = Port(listener);
+            return listener;
+        }
+
         /// <summary>
         /// Accepts one connection and answers each read with the next reply; gives all bytes read.
         /// </summary>

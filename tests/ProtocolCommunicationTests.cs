@@ -65,7 +65,7 @@ namespace ARMS.Tests
         [Fact]
         public void WithNothingAnsweringGetVersionFailsButResetSystemGivesZero()
         {
-            ProtocolCommunication.CtrlComPara controller = Controller(FirmwareUpgradeTests.FreePort());
+            ProtocolCommunication.CtrlComPara controller = Controller(Peer.FreePort());
             Assert.Equal(1, protocol.GetVersion(transport, controller, ref details));
             Assert.Equal(0, protocol.Reset_System(transport, controller, ref details));
         }

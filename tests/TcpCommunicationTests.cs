@@ -11,18 +11,10 @@ namespace ARMS.Tests
     {
         private readonly TcpCommunication tcp = new TcpCommunication();
 
-        private static TcpListener ListenAsController()
-        {
-            TcpListener listener = Peer.Listen();
-            Global.IPAddress = "127.0.0.1";
-            Global.PortNo = Peer.Port(listener);
-            return listener;
-        }
-
         [Fact]
         public void AsciiFrameIsTextXorAndCrAndReplyLandsWithoutCr()
         {
-            TcpListener listener = ListenAsController();
+            TcpListener listener = Peer.ListenAsController();
             var peer = Peer.Answer(listener, "OK,1\r");
             Assert.True(tcp.SendCommand("AB", 100, null, false));
             Assert.Equal(new byte[] { 0x41, 0x42, 0x41 ^ 0x42, 0x0D }, peer.Result);
@@ -33,7 +25,7 @@ namespace ARMS.Tests
         [Fact]
         public void BinaryFrameCarriesHeaderDataAndChecksumsThenFallsBackToAscii()
         {
-            TcpListener listener = ListenAsController();
+            TcpListener listener = Peer.ListenAsController();
             Global.SlaveNo = 1;
             Global.FileType_FW = (int)FileType.BinFile;
             var peer = Peer.Answer(listener, "OK\r");
@@ -51,7 +43,7 @@ namespace ARMS.Tests
         [Fact]
         public void TerminatorTypeOneReadsPastCrUntilMarker()
         {
-            TcpListener listener = ListenAsController();
+            TcpListener listener = Peer.ListenAsController();
             tcp.ComTerminatorType = 1;
             var peer = Peer.Answer(listener, "AB\rCDG,EF\rXY");
             Assert.True(tcp.SendCommand("W", 100, null, false));
@@ -64,7 +56,7 @@ namespace ARMS.Tests
         public void NothingListeningGivesFalseAndTcpError()
         {
             Global.IPAddress = "127.0.0.1";
-            Global.PortNo = FirmwareUpgradeTests.FreePort();
+            Global.PortNo = Peer.FreePort();
             Assert.False(tcp.SendCommand("W", 100, null, false));
             Assert.Equal("TCP error.", Global.RECEIVE_DATA);
         }
@@ -72,7 +64,7 @@ namespace ARMS.Tests
         [Fact]
         public void SendMultiCmdSendsEachCommandOnOneConnection()
         {
-            TcpListener listener = ListenAsController();
+            TcpListener listener = Peer.ListenAsController();
             var peer = Peer.Answer(listener, "OK\r", "OK\r");
             Assert.True(tcp.SendMultiCMD(new[] { "AB", "CD" }));
             Assert.Equal(new byte[] { 0x41, 0x42, 0x03, 0x0D, 0x43, 0x44, 0x07, 0x0D }, peer.Result);
@@ -83,7 +75,7 @@ namespace ARMS.Tests
         public void SendMultiCmdWithNothingListeningGivesFalse()
         {
             Global.IPAddress = "127.0.0.1";
-            Global.PortNo = FirmwareUpgradeTests.FreePort();
+            Global.PortNo = Peer.FreePort();
             Assert.False(tcp.SendMultiCMD(new[] { "AB", "CD" }));
         }
     }

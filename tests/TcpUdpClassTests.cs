@@ -48,7 +48,7 @@ namespace ARMS.Tests
         [Fact]
         public void UdpWithNothingListeningGivesMinusTwoAndLogsError()
         {
-            int port = FirmwareUpgradeTests.FreePort();
+            int port = Peer.FreePort();
             int before = Peer.LogText("ERROR").Length;
             Assert.Equal(0, transport.Connect("127.0.0.1", port, ProtocolTypes.UDPProtocol, 1000, 1000));
             Assert.Equal(-2, transport.SendData(command, true, ref reply));

@@ -148,7 +148,7 @@ namespace ControllerStub
                 {
                     string[] fields = Encoding.ASCII.GetString(frame, 2, dataStart - 2).Split(',');
                     Console.WriteLine("lc,30," + fields[2] + "," + fields[3] + ",<data>");
-                    Firmware.AddRange(ToArray(frame, dataStart, DataCount(frame, dataStart)));
+                    Firmware.AddRange(ToArray(frame, dataStart, int.Parse(fields[3])));
                     Packets++;
                     reply = "lc,30," + fields[2] + ",OK";
                 }
