@@ -27,8 +27,9 @@ namespace ARMS.Tests
         internal static int FreePort()
         {
             TcpListener listener = Listen();
+            int port = Port(listener);
             listener.Stop();
-            return Port(listener);
+            return port;
         }
 
         /// <summary>
@@ -47,7 +48,7 @@ namespace ARMS.Tests
         /// </summary>
         internal static Task<byte[]> Answer(TcpListener listener, params string[] replies)
         {
-            return Task.Run(() =>
+            return Task.Factory.StartNew(() =>
             {
                 using (TcpClient client = listener.AcceptTcpClient())
                 {
@@ -63,7 +64,7 @@ namespace ARMS.Tests
                     }
                     return received.ToArray();
                 }
-            });
+            }, TaskCreationOptions.LongRunning);
         }
 
         internal static string LogText(string folder)
