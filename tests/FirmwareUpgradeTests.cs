@@ -45,7 +45,7 @@ namespace ARMS.Tests
                 Find<TextBox>(form, "txtIPAddress").Text = "127.0.0.1";
                 Find<TextBox>(form, "txtPortNo").Text = Peer.FreePort().ToString();
                 Find<Button>(form, "btnSend").PerformClick();
-                Assert.Contains(Status(form), line => line.Contains("Get Version failed: code 1"));
+                Assert.Contains(Status(form), line => line.Contains("Get Version failed: code -2"));
             }
         }
 
@@ -116,6 +116,20 @@ namespace ARMS.Tests
             }
             Assert.Equal(firmware, controller.Firmware);
             controller.Stop();
+            File.Delete(path);
+        }
+
+        [Fact]
+        public void UpgradeWithNothingListeningStopsAtClearFwFlag()
+        {
+            string path = Path.GetTempFileName();
+            File.WriteAllBytes(path, new byte[] { 1, 2, 3 });
+            using (FirmwareUpgrade form = Window(Peer.FreePort()))
+            {
+                Find<TextBox>(form, "txtFilePath").Text = path;
+                Find<Button>(form, "btnUpgrade").PerformClick();
+                Assert.Contains(Status(form), line => line.Contains("Upgrade stopped: Clear FW Flag failed: code -2"));
+            }
             File.Delete(path);
         }
 

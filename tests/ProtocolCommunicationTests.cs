@@ -62,12 +62,21 @@ namespace ARMS.Tests
             listener.Stop();
         }
 
+        private delegate int Command(TcpUdpClass objTcpUdp, ProtocolCommunication.CtrlComPara CtrlDetails, ref ProtocolCommunication.RefCtrlDetails ReturnDetails);
+
         [Fact]
-        public void WithNothingAnsweringGetVersionFailsButResetSystemGivesZero()
+        public void WithNothingListeningEveryCommandGivesRefusalAndNoOldReply()
         {
             ProtocolCommunication.CtrlComPara controller = Controller(Peer.FreePort());
-            Assert.Equal(1, protocol.GetVersion(transport, controller, ref details));
-            Assert.Equal(0, protocol.Reset_System(transport, controller, ref details));
+            Assert.Equal(-2, protocol.GetVersion(transport, controller, ref details));
+            foreach (Command command in new Command[] { protocol.Reset_System, protocol.Initialize_Transaction,
+                protocol.Initialize_Card, protocol.Delete_AllData, protocol.Get_UpgradeStatus, protocol.DisplayName_Save,
+                protocol.TOClear_FW_Flag, protocol.TOClear_FW_Data })
+            {
+                details.RowData = "old";
+                Assert.Equal(-2, command(transport, controller, ref details));
+                Assert.Equal("", details.RowData);
+            }
         }
     }
 }

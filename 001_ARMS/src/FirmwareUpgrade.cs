@@ -91,7 +91,12 @@ namespace ARMS
                 byte[] BinData = (byte[])FileData[0];
                 Global.TOTAL_DECVAL_OF_HEXFILE = objCommands.Get_NewCheckSum(BitConverter.ToString(BinData).Replace("-", ""));
 
-                objProtocol.TOClear_FW_Flag(objTcpUdp, CtrlDetails, ref ReturnDetails);
+                int chkError = objProtocol.TOClear_FW_Flag(objTcpUdp, CtrlDetails, ref ReturnDetails);
+                if (chkError != 0)
+                {
+                    AddStatus("Upgrade stopped: Clear FW Flag failed: code " + chkError);
+                    return;
+                }
                 int PacketCount = (BinData.Length + Global.PAGE_SIZE_BYTES - 1) / Global.PAGE_SIZE_BYTES;
                 pbUpgrade.Value = 0;
                 pbUpgrade.Maximum = Math.Max(PacketCount, 1);
@@ -115,10 +120,15 @@ namespace ARMS
                     AddStatus("Upgrade stopped: controller checksum " + ReturnDetails.TotalChkSum + ", file checksum " + Global.TOTAL_DECVAL_OF_HEXFILE);
                     return;
                 }
-                objProtocol.Get_UpgradeStatus(objTcpUdp, CtrlDetails, ref ReturnDetails);
-                AddStatus("Upgrade status: " + ReturnDetails.RowData);
-                objProtocol.TOClear_FW_Data(objTcpUdp, CtrlDetails, ref ReturnDetails);
-                objProtocol.Reset_System(objTcpUdp, CtrlDetails, ref ReturnDetails);
+                chkError = objProtocol.Get_UpgradeStatus(objTcpUdp, CtrlDetails, ref ReturnDetails);
+                if (chkError == 0) AddStatus("Upgrade status: " + ReturnDetails.RowData);
+                if (chkError == 0) chkError = objProtocol.TOClear_FW_Data(objTcpUdp, CtrlDetails, ref ReturnDetails);
+                if (chkError == 0) chkError = objProtocol.Reset_System(objTcpUdp, CtrlDetails, ref ReturnDetails);
+                if (chkError != 0)
+                {
+                    AddStatus("Upgrade stopped after the packets: code " + chkError);
+                    return;
+                }
                 AddStatus("Firmware upgrade complete: " + PacketCount + " packets, " + BinData.Length + " bytes.");
             }
             catch (Exception ex)

@@ -18,8 +18,8 @@ namespace ARMS
         public static int PORTNUM=0;
         #region System for Socket
         /// <summary>
-        /// Returns 0 when connected or already connected, 1 on timeout or other failure, and -2 on
-        /// any SocketException.
+        /// Returns 0 when connected or already connected, 1 on timeout, -2 on any SocketException
+        /// and -1 on any other exception.
         /// </summary>
         public int Connect(string Ipaddress, int PortNo,ProtocolTypes Socket_Type,int Received_TimeOut,int SendTimeOut )
 		{
@@ -27,10 +27,11 @@ namespace ARMS
 			{
                 IPAddRS = Ipaddress;
                 PORTNUM = PortNo;
-				// A socket is reused only while it reports Connected. After Disconnect closes it,
-				// Connected is false, so the next call builds a new one.
+				// A socket is reused only while it reports Connected. Otherwise the old one is closed
+				// and the call builds a new one.
 				if (client == null || !(client.Connected))
 				{
+                    if (client != null) client.Close();
                     client = new Socket(AddressFamily.InterNetwork, Socket_Type == ProtocolTypes.TCPProtocol ? SocketType.Stream : SocketType.Dgram, Socket_Type == ProtocolTypes.TCPProtocol ? ProtocolType.Tcp : ProtocolType.Udp);
 				}
 				//Connect UDP Protocol
@@ -60,8 +61,9 @@ namespace ARMS
                         // Received_TimeOut is in milliseconds here and bounds only the connect
                         // wait. The TCP path sets no send or receive timeouts on the socket. The
                         // handle is signalled when the attempt completes, whether it connected or
-                        // not.
+                        // not, so EndConnect throws a refused attempt's SocketException.
                         bool success = result.AsyncWaitHandle.WaitOne(Received_TimeOut, true);
+                        if (success) client.EndConnect(result);
                         // 1 means the attempt did not complete within the wait.
                         return success == true ? 0 : 1;
                     }
@@ -78,18 +80,20 @@ namespace ARMS
 				// log.
 				return ExceptionLog(ex);		
 			}
-			catch(Exception)
+			catch(Exception ex)
 			{
+				// A non-socket error, such as an invalid port, is logged and gives -1.
+				Global.ErrorLog("TcpUdpClass", Global.LOG_EXCEPTION, "Connect", ex, "ERROR");
+				return (int)ReturnCode.ERR_Exception;
 			}
-			// Reached for an unmatched protocol type or for any non-socket exception, which is
-			// dropped without logging.
+			// Reached for an unmatched protocol type.
 			return 1;
 		}
         #endregion
         #region DisConnect
         /// <summary>
         /// Returns 0 only when a connected socket was closed. It returns 1 when there was no socket
-        /// or it was not connected, and then nothing is closed.
+        /// or it was not connected; an unconnected socket is closed all the same.
         /// </summary>
         public int Disconnect()
 		{
@@ -98,7 +102,8 @@ namespace ARMS
 				client.Close();
 				return 0;
 			}
-            else return 1;
+            if (client != null) client.Close();
+            return 1;
         }
         #endregion
         #region Send Data

@@ -169,8 +169,8 @@ namespace ARMS.Protocols
                 return (chkError);
         }
         /// <summary>
-        /// Any connect or send error is turned into 0, so this always returns 0; RowData is set
-        /// only on success and otherwise keeps its earlier value.
+        /// Returns the Connect or SendData error code, 0 on success; a failed exchange leaves
+        /// RowData empty rather than holding an older reply.
         /// </summary>
         public int Reset_System(TcpUdpClass objTcpUdp, CtrlComPara CtrlDetails, ref RefCtrlDetails ReturnDetails)
         {
@@ -186,11 +186,11 @@ namespace ARMS.Protocols
                 ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
             }
             else
-            { chkError = 0; }
+            { ReturnDetails.RowData = ""; }
             return chkError;
         }
         /// <summary>
-        /// Same error handling as Reset_System: always returns 0, RowData updated only on success.
+        /// Same error handling as Reset_System: the error code is returned, RowData empty on failure.
         /// </summary>
         public int Initialize_Transaction(TcpUdpClass objTcpUdp, CtrlComPara CtrlDetails, ref RefCtrlDetails ReturnDetails)
         {
@@ -206,11 +206,11 @@ namespace ARMS.Protocols
                 ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
             }
             else
-            { chkError = 0; }
+            { ReturnDetails.RowData = ""; }
             return chkError;
         }
         /// <summary>
-        /// Same error handling as Reset_System: always returns 0, RowData updated only on success.
+        /// Same error handling as Reset_System: the error code is returned, RowData empty on failure.
         /// </summary>
         public int Initialize_Card(TcpUdpClass objTcpUdp, CtrlComPara CtrlDetails, ref RefCtrlDetails ReturnDetails)
         {
@@ -226,13 +226,13 @@ namespace ARMS.Protocols
                 ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
             }
             else
-            { chkError = 0; }
+            { ReturnDetails.RowData = ""; }
             return chkError;
         }
 
        
         /// <summary>
-        /// Same error handling as Reset_System: always returns 0, RowData updated only on success.
+        /// Same error handling as Reset_System: the error code is returned, RowData empty on failure.
         /// </summary>
         public int Delete_AllData(TcpUdpClass objTcpUdp, CtrlComPara CtrlDetails, ref RefCtrlDetails ReturnDetails)
         {
@@ -248,12 +248,12 @@ namespace ARMS.Protocols
                 ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
             }
             else
-            { chkError = 0; }
+            { ReturnDetails.RowData = ""; }
             return chkError;
         }
         
         /// <summary>
-        /// Same error handling as Reset_System: always returns 0, RowData updated only on success.
+        /// Same error handling as Reset_System: the error code is returned, RowData empty on failure.
         /// </summary>
         public int Get_UpgradeStatus(TcpUdpClass objTcpUdp, CtrlComPara CtrlDetails, ref RefCtrlDetails ReturnDetails)
         {
@@ -268,12 +268,12 @@ namespace ARMS.Protocols
                 ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
             }
             else
-            { chkError = 0; }
+            { ReturnDetails.RowData = ""; }
             return chkError;
 
         }
         /// <summary>
-        /// Same error handling as Reset_System: always returns 0, RowData updated only on success.
+        /// Same error handling as Reset_System: the error code is returned, RowData empty on failure.
         /// </summary>
         public int DisplayName_Save(TcpUdpClass objTcpUdp, CtrlComPara CtrlDetails, ref RefCtrlDetails ReturnDetails)
         {
@@ -289,12 +289,12 @@ namespace ARMS.Protocols
                 ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
             }
             else
-            { chkError = 0; }
+            { ReturnDetails.RowData = ""; }
             return chkError;
 
         }
         /// <summary>
-        /// Same error handling as Reset_System: always returns 0, RowData updated only on success.
+        /// Same error handling as Reset_System: the error code is returned, RowData empty on failure.
         /// </summary>
         public int TOClear_FW_Flag(TcpUdpClass objTcpUdp, CtrlComPara CtrlDetails, ref RefCtrlDetails ReturnDetails)
         {
@@ -309,13 +309,13 @@ namespace ARMS.Protocols
                 ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
             }
             else
-            { chkError = 0; }
+            { ReturnDetails.RowData = ""; }
             return chkError;
 
         }
 
         /// <summary>
-        /// Same error handling as Reset_System: always returns 0, RowData updated only on success.
+        /// Same error handling as Reset_System: the error code is returned, RowData empty on failure.
         /// </summary>
         public int TOClear_FW_Data(TcpUdpClass objTcpUdp, CtrlComPara CtrlDetails, ref RefCtrlDetails ReturnDetails)
         {
@@ -331,7 +331,7 @@ namespace ARMS.Protocols
                 ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
             }
             else
-            { chkError = 0; }
+            { ReturnDetails.RowData = ""; }
             return chkError;
         }
 
