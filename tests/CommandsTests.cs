@@ -61,7 +61,7 @@ namespace ARMS.Tests
                 Global.IPAddress = "127.0.0.1";
                 Global.PortNo = ((IPEndPoint)listener.Client.LocalEndPoint).Port;
                 Global.RECEIVE_DATA = "";
-                commands.send("PING");
+                Assert.Equal(4, commands.send("PING"));
                 new Thread(commands.ReceiveMessage) { IsBackground = true }.Start();
                 IPEndPoint sender = new IPEndPoint(IPAddress.Any, 0);
                 Assert.Equal("PING", Encoding.ASCII.GetString(listener.Receive(ref sender)));

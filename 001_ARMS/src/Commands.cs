@@ -148,6 +148,7 @@ namespace ARMS
             }
             catch (Exception)
             {
+                tcpc.Close();
                 return false;
             }
         }
@@ -177,10 +178,11 @@ namespace ARMS
             IPEndPoint iPEndPoint = new IPEndPoint(iPAddress, Global.PortNo);
 
             Byte[] dataGRAM = System.Text.Encoding.ASCII.GetBytes(data);
+            Int32 s;
 
             try
             {
-                Int32 s = udpClient.Send(dataGRAM, dataGRAM.Length, iPEndPoint);
+                s = udpClient.Send(dataGRAM, dataGRAM.Length, iPEndPoint);
                 if (s <= 0)
                     return 0;
             }
@@ -188,7 +190,7 @@ namespace ARMS
             {
                 return -1;
             }
-            return -1;
+            return s;
         }
     }
 
