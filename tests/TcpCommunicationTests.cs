@@ -1,4 +1,7 @@
+using System;
+using System.Diagnostics;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using ARMS;
@@ -49,6 +52,36 @@ namespace ARMS.Tests
             Assert.True(tcp.SendCommand("W", 100, null, false));
             Assert.Equal("ABCDG,EF", Global.RECEIVE_DATA);
             peer.Wait();
+            listener.Stop();
+        }
+
+        [Theory]
+        [InlineData(4, true)]
+        [InlineData(512, false)]
+        public void CompareFlagPassesOnlyWhenReadBackPageMatches(int length, bool matches)
+        {
+            TcpListener listener = Peer.ListenAsController();
+            byte[] data = Enumerable.Range(0, length).Select(i => (byte)(0x20 + i % 90)).ToArray();
+            byte[] page = new byte[Global.PAGE_SIZE_BYTES];
+            Buffer.BlockCopy(data, 0, page, 0, Math.Min(length, page.Length));
+            if (!matches) page[10] = (byte)'~';
+            Peer.Answer(listener, new string('#', 22) + Encoding.ASCII.GetString(page) + "\r");
+            Assert.Equal(matches, tcp.SendCommand("lc,31,", 100, data, true));
+            if (!matches) Assert.StartsWith("Compare failed at byte 10", Global.RECEIVE_DATA);
+            listener.Stop();
+        }
+
+        [Fact]
+        public void ConnectGivesUpWhenTheAttemptOutlastsTheWait()
+        {
+            TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start(0);
+            using (TcpClient queued = new TcpClient("127.0.0.1", Peer.Port(listener)))
+            {
+                Stopwatch watch = Stopwatch.StartNew();
+                Assert.False(tcp.Connect("127.0.0.1", Peer.Port(listener), 200));
+                Assert.InRange(watch.ElapsedMilliseconds, 0, 1500);
+            }
             listener.Stop();
         }
 

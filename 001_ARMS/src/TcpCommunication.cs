@@ -162,7 +162,7 @@ namespace ARMS
 
         public void DisposeFun()
         {
-            Disconnect();
+            DissCon();
             // Nulling the client makes SendCommand open a new connection on its next call.
             if (tcpclnt != null)
                 tcpclnt = null;
@@ -319,11 +319,13 @@ namespace ARMS
                         var temp1 = hex.ToString();
                         Global.Global_HexData = temp1;
                         Global.MessageLog("TCPSend", (int) LogLevel.LOG_EXCEPTION, "Log2", temp1, "Log2");
-                        for (var i = 0; i < 512; i++)
+                        for (var i = 0; i < Math.Min(FileByte.Length, Global.PAGE_SIZE_BYTES); i++)
                             if (FileByte[i] != Array2[i])
                             {
                                 var expected = FileByte[i].ToString();
                                 var actual = Array2[i].ToString();
+                                OutData = "Compare failed at byte " + i + ": expected " + expected + ", actual " + actual;
+                                return -1;
                             }
                     }
 
@@ -401,7 +403,8 @@ namespace ARMS
                 var success = result.AsyncWaitHandle.WaitOne(WaitTimeout, true);
                 if (!success)
                 {
-                    tcpclnt.EndConnect(result);
+                    // Closing the socket abandons the attempt, so the wait is all it takes.
+                    tcpclnt.Client.Close();
                     return false;
                 }
 
