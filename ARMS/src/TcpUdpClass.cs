@@ -128,7 +128,7 @@ namespace ARMS
 					
 					LogStr="IP :"+IPAddRS+" || Port: "+ PORTNUM +", "+ CmdData;
 					// Logged before sending so the command appears even if Send throws.
-					objlog.WriteLog("SendCMD",2,"SendDATA",LogStr,"CMD_LOG");
+					objlog.WriteLog("SendCMD",Log.LOG_INFO,"SendDATA",LogStr,"CMD_LOG");
 					client.Send(Data, 0, Data.Length, SocketFlags.None);
 					//Receive Data
 					if (ReceivedFlag)
@@ -140,7 +140,7 @@ namespace ARMS
                         CmdData = asen.GetString(ReceiveData).Replace("\0", "");
 						CmdData=CmdData.Replace("\r","");
 						LogStr="IP :"+IPAddRS+" || Port: "+ PORTNUM +", "+ CmdData;
-						objlog.WriteLog("SendCMD",2,"RecvDATA",LogStr,"CMD_LOG");
+						objlog.WriteLog("SendCMD",Log.LOG_INFO,"RecvDATA",LogStr,"CMD_LOG");
 						return 0;
 					}
 				}
@@ -169,221 +169,221 @@ namespace ARMS
 					//Successful Connection
 				case SocketError.Success:
 					strSocketErrDesc="Socket operation  succeeded." ;
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;                
 					//The unspecified socket error has occured.
 				case SocketError.SocketError:
 					strSocketErrDesc="The unspecified socket error has occured.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//A graceful shutdown is in progress.
 				case SocketError.Disconnecting:
 					strSocketErrDesc="A graceful shutdown is in progress.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The operation was aborted due to the closure of the socket.
 				case SocketError.OperationAborted:
 					strSocketErrDesc="The operation was aborted due to the closure of the socket.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The support for the specified socket type does not exist in this address family.
 				case SocketError.SocketNotSupported:
 					strSocketErrDesc="The support for the specified socket type does not exist in this address family.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The address family is not supported by the protocol family.
 				case SocketError.OperationNotSupported:
 					strSocketErrDesc="The address family is not supported by the protocol family.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					// The protocol family is not implemented or has not been configured.
 				case SocketError.ProtocolFamilyNotSupported:
 					strSocketErrDesc="The protocol family is not implemented or has not been configured.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The protocol is not implemented or has not been configured.
 				case SocketError.ProtocolNotSupported:
 					strSocketErrDesc="The protocol is not implemented or has not been configured.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//An unknown, invalid, or unsupported option or level was used with socket.
 				case SocketError.ProtocolOption:
 					strSocketErrDesc="An unknown, invalid, or unsupported option or level was used with socket.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The protocol type is incorrect.
 				case SocketError.ProtocolType:
 					strSocketErrDesc="The protocol type is incorrect.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//A request to send or receive data was disallowed because socket has already been closed.
 				case SocketError.Shutdown:
 					strSocketErrDesc="A request to send or receive data was disallowed because socket has already been closed.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;
 					//An attempt was made to access a socket in a way that is forbidden by its access permission.
 				case SocketError.AccessDenied:
 					// Only this and a few other connection-level cases prefix the message with the
 					// shared address and port.
 					strSocketErrDesc = IPAddRS + " " + PORTNUM + " : An attempt was made to access a socket in a way that is forbidden by its access permission."; 
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;
 					//The IP address is already in use.
 				case SocketError.AddressAlreadyInUse:
 					strSocketErrDesc = IPAddRS + " " + PORTNUM + " : The selected IP address is not valid in this context.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;
 					//The selected IP address is not valid in this context.
 				case SocketError.AddressNotAvailable:
 					strSocketErrDesc="The selected IP address is not valid in this context.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The application tried to set socket alive on a connection that has already timed out.
 				case SocketError.NetworkReset:
 					strSocketErrDesc="The application tried to set socket alive on a connection that has already timed out.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The connection was aborted by the underlying socket provider.
 				case SocketError.ConnectionAborted:
 					strSocketErrDesc = IPAddRS + " " + PORTNUM + " : The connection was aborted by the underlying socket provider.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;
 					//The connection was reset by the remote peer.
 				case SocketError.ConnectionReset:
 					strSocketErrDesc = IPAddRS + " " + PORTNUM + " : The connection was reset by the remote peer.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;
 					//An invalid pointer address was deleted by the underlying socket provider.
 				case SocketError.Fault:
 					strSocketErrDesc="An invalid pointer address was deleted by the underlying socket provider.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The operation failed because the remote host is down.
 				case SocketError.HostDown:
 					strSocketErrDesc="The operation failed because the remote host is down.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//There is no network route to the specified host.
 				case SocketError.HostUnreachable:
 					strSocketErrDesc="There is no network route to the specified host.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//An operation on a nonblocking socket is already in progress.
 				case SocketError.InProgress:
 					strSocketErrDesc="A blocking operation is in progress.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//A blocking socket call was cancelled.
 				case SocketError.Interrupted:
 					strSocketErrDesc="A blocking socket call was cancelled.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The socket is already connected.
 				case SocketError.IsConnected:
 					strSocketErrDesc="The socket is already connected.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//No such host is known.
 				case SocketError.HostNotFound:
 					strSocketErrDesc="No such host is known. The name is not an official host name or alias.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The datagram is too long.
 				case SocketError.MessageSize:
 					strSocketErrDesc="The datagram is too long.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The network is not available.
 				case SocketError.NetworkDown:
 					strSocketErrDesc="The network is not available.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//No route to the remote host exists.
 				case SocketError.NetworkUnreachable:
 					strSocketErrDesc="No route to the remote host exists.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//No free buffer space is available for socket operation.
 				case SocketError.NoBufferSpaceAvailable:
 					strSocketErrDesc="No free buffer space is available for socket operation.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The application tried to send and receive data and socket is not connected.
 				case SocketError.NotConnected:
 					strSocketErrDesc="The application tried to send and receive data and socket is not connected.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//A socket operation was attempted on non-socket.
 				case SocketError.NotSocket:
 					strSocketErrDesc="A socket operation was attempted on non-socket.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//Too many processes are using the underlying socket.
 				case SocketError.ProcessLimit:
 					strSocketErrDesc="Too many processes are using the underlying socket.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The name of the host could not be resolved. Try again later.
 				case SocketError.TryAgain:
 					strSocketErrDesc="The name of the host could not be resolved. Try again later.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The error is unrecoverable or the requested database cannot be located.
 				case SocketError.NoRecovery:
 					strSocketErrDesc="The error is unrecoverable or the requested database cannot be located.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The requested name or IP address was not found on the same server.
 				case SocketError.NoData:
 					strSocketErrDesc="The requested name or IP address was not found on the same server.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The underlying socket provider has not been initialized.
 				case SocketError.NotInitialized:
 					strSocketErrDesc="The underlying socket provider has not been initialized.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The network subsystem is unavailable.
 				case SocketError.SystemNotReady:
 					strSocketErrDesc="The network subsystem is unavailable.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//Protocol type is not found.
 				case SocketError.TypeNotFound:
 					strSocketErrDesc="Protocol type is not found.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//Socket version is not supported.
 				case SocketError.VersionNotSupported:
 					strSocketErrDesc="Socket version is not supported.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;  
 					//The remote host is actively refusing a connection.
 				case SocketError.ConnectionRefused:
 					strSocketErrDesc = IPAddRS + " " + PORTNUM + " : The remote host is actively refusing a connection.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;
 					//There are too many open sockets.
 				case SocketError.TooManyOpenSockets:
 					strSocketErrDesc = IPAddRS + " " + PORTNUM + " : There are too many open sockets.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2;
 					//The Connection timed out.
 				case SocketError.TimedOut:
 					strSocketErrDesc=IPAddRS+" "+ PORTNUM +" : The Connection Timed Out.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2; 
 					//An operation on a nonblocking socket cannot be completed immediately.
 				case SocketError.WouldBlock:
 					strSocketErrDesc="An operation on a nonblocking socket cannot be completed immediately.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2; 
 					//Unknown Reason
 				default:
                     // Codes without a case of their own land here and are logged as a closed
                     // connection.
                     strSocketErrDesc = IPAddRS + " " + PORTNUM + " : Connection Closed.";
-					objlog.WriteLog("Protocols-SendCommand",5,"SendCmd",strSocketErrDesc,"ERROR");
+					objlog.WriteLog("Protocols-SendCommand",Log.LOG_EXCEPTION,"SendCmd",strSocketErrDesc,"ERROR");
 					return -2; 
 			}
 		}
