@@ -8,14 +8,14 @@ namespace ARMS
     public class Commands
     {
         private UdpClient udpClient = new UdpClient();
-        public string GetChecksum(string chksum)
+        public string GetChecksum(string CommandString)
         {
             int tmpChecksum = 0;
             string valDil = string.Empty;
-            int cmdlen = chksum.Length;
+            int cmdlen = CommandString.Length;
             string[] cmdstr = new string[cmdlen];
             ASCIIEncoding ascii = new ASCIIEncoding();
-            Byte[] byteArray = ascii.GetBytes(chksum);
+            Byte[] byteArray = ascii.GetBytes(CommandString);
 
             for (int i = 0; i <= byteArray.Length - 1; i++)
             {
@@ -94,7 +94,6 @@ namespace ARMS
         public bool SendCommandTCP(string CommandString)
         {
             Byte[] data = new Byte[1024];
-            String claim;
             String responseData;
             TcpClient tcpc;
             try
@@ -110,7 +109,6 @@ namespace ARMS
             {
                 NetworkStream stream = tcpc.GetStream();
                 Global.RECEIVE_DATA = "";
-                claim = CommandString;
                 responseData = "";
                 // Resends the command on each pass until a non-empty reply arrives or
                 // Global.TIME_OUT is set. A closed connection reads 0 bytes, which gives "" and so
@@ -120,9 +118,9 @@ namespace ARMS
                     if (Global.TIME_OUT.Equals(true) == true)
                         break;
 
-                    // The byte count is claim.Length, which is correct because ASCII encodes one
+                    // The byte count is CommandString.Length, which is correct because ASCII encodes one
                     // byte per char.
-                    stream.Write(System.Text.Encoding.ASCII.GetBytes(claim), 0, claim.Length);
+                    stream.Write(System.Text.Encoding.ASCII.GetBytes(CommandString), 0, CommandString.Length);
                     stream.Flush();
 
                     data = new Byte[1024];

@@ -196,7 +196,6 @@ namespace ARMS
                 string mystr = string.Empty;
                 try
                 {
-                    var str = commandText;
                     var networkstream = tcpclnt.GetStream();
                     var asen = new ASCIIEncoding();
 
@@ -204,7 +203,7 @@ namespace ARMS
 
                     if (Global.FileType_FW == (int) FileType.ASCIIFile)
                     {
-                        byte[] StringBuff = System.Text.Encoding.Default.GetBytes(str);
+                        byte[] StringBuff = System.Text.Encoding.Default.GetBytes(commandText);
                         var bWriteData = new byte[StringBuff.Length + 2];
                         for (var i = 0; i < StringBuff.Length; i++)
                             bWriteData[i] = StringBuff[i];
@@ -306,24 +305,24 @@ namespace ARMS
                             break;
                     }
 
-                    var Array2 = new byte[512];
+                    var readBackPage = new byte[512];
                     if (CmpairFlag == true)
                     {
                         // The copy reads only the most recent chunk, starting at byte 22.
                         // PAGE_SIZE_BYTES must fit in the 512-byte page, and the chunk must hold
                         // that many bytes past offset 22.
-                        Buffer.BlockCopy(byTemp, 22, Array2, 0, Global.PAGE_SIZE_BYTES);
-                        var hex = new StringBuilder(Array2.Length * 2);
-                        foreach (var b in Array2)
+                        Buffer.BlockCopy(byTemp, 22, readBackPage, 0, Global.PAGE_SIZE_BYTES);
+                        var hex = new StringBuilder(readBackPage.Length * 2);
+                        foreach (var b in readBackPage)
                             hex.AppendFormat("{0:x2}", b);
-                        var temp1 = hex.ToString();
-                        Global.Global_HexData = temp1;
-                        Global.MessageLog("TCPSend", (int) LogLevel.LOG_EXCEPTION, "Log2", temp1, "Log2");
+                        var pageHex = hex.ToString();
+                        Global.Global_HexData = pageHex;
+                        Global.MessageLog("TCPSend", (int) LogLevel.LOG_EXCEPTION, "Log2", pageHex, "Log2");
                         for (var i = 0; i < Math.Min(FileByte.Length, Global.PAGE_SIZE_BYTES); i++)
-                            if (FileByte[i] != Array2[i])
+                            if (FileByte[i] != readBackPage[i])
                             {
                                 var expected = FileByte[i].ToString();
-                                var actual = Array2[i].ToString();
+                                var actual = readBackPage[i].ToString();
                                 OutData = "Compare failed at byte " + i + ": expected " + expected + ", actual " + actual;
                                 return -1;
                             }
@@ -462,14 +461,14 @@ namespace ARMS
             return CheckSum_Data;
         }
 
-        public static byte IntToHexByte(int data1)
+        public static byte IntToHexByte(int nibble)
         {
             try
             {
                 // Maps 0 to 9 onto '0' to '9' and 10 to 15 onto 'A' to 'F'. Example: 12 gives 'C'.
-                if (data1 >= 0 && data1 <= 9)
-                    return (byte) (data1 + '0');
-                var d = data1 - 10 + 'A';
+                if (nibble >= 0 && nibble <= 9)
+                    return (byte) (nibble + '0');
+                var d = nibble - 10 + 'A';
 
                 return (byte) d;
             }

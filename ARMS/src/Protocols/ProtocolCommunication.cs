@@ -390,10 +390,10 @@ namespace ARMS.Protocols
                         sCRC = GetCRCByByte(conData, conData.Length - 4, ref CRC);
                     }
 
-                    int dataa = CRC[0]; dataa = dataa & 0xff;
+                    int crcValue = CRC[0]; crcValue = crcValue & 0xff;
                     // High nibble first, as uppercase hex: XOR 0x3A becomes '3' then 'A'.
-                    conData[conData.Length - 4] = IntToHexByte(dataa / 16);
-                    conData[conData.Length - 3] = IntToHexByte(dataa % 16);
+                    conData[conData.Length - 4] = IntToHexByte(crcValue / 16);
+                    conData[conData.Length - 3] = IntToHexByte(crcValue % 16);
                     conData[conData.Length - 2] = (byte)',';
                     conData[conData.Length - 1] = (byte)0xd;
                 }
@@ -430,16 +430,16 @@ namespace ARMS.Protocols
         /// Maps 0 to 9 to '0'-'9' and 10 to 15 to 'A'-'F'; values outside 0 to 15 give other
         /// characters.
         /// </summary>
-        public static byte IntToHexByte(int data1)
+        public static byte IntToHexByte(int nibble)
         {
             try
             {
-                if (data1 < 0 || data1 > 9)
+                if (nibble < 0 || nibble > 9)
                 {
-                    int data = (data1 - 10) + (int)'A';
+                    int data = (nibble - 10) + (int)'A';
                     return (byte)(data);
                 }
-                return (byte)(data1 + (int)'0');
+                return (byte)(nibble + (int)'0');
             }
             catch (Exception)
             {
