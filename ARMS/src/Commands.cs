@@ -26,9 +26,9 @@ namespace ARMS
                     // first pass gives byte0 ^ byte1. For example, "AB" gives 0x41 ^ 0x42 = 0x03,
                     // returned as "3".
                     if (tmpChecksum == 0)
-                        tmpChecksum = Convert.ToInt32(cmdstr[0].ToString(), 16) ^ Convert.ToInt32(cmdstr[i].ToString(), 16);
+                        tmpChecksum = Convert.ToInt32(cmdstr[0], 16) ^ Convert.ToInt32(cmdstr[i], 16);
                     else
-                        tmpChecksum = tmpChecksum ^ Convert.ToInt32(cmdstr[i].ToString(), 16);
+                        tmpChecksum = tmpChecksum ^ Convert.ToInt32(cmdstr[i], 16);
                 }
             }
             // Hex with no zero padding, so 0x0A comes back as "A". Empty or one-character input
@@ -115,7 +115,7 @@ namespace ARMS
                 // another send.
                 while (true)
                 {
-                    if (Global.TIME_OUT.Equals(true) == true)
+                    if (Global.TIME_OUT)
                         break;
 
                     // The byte count is CommandString.Length, which is correct because ASCII encodes one

@@ -35,7 +35,7 @@ namespace ARMS
             // When the trace splits into more than two colon-separated parts, only the third part
             // is appended after the message; otherwise the whole trace goes in front of it.
             string[] splittedValue = strStackTrace.Split(':');
-            if (splittedValue.Length > 2) strMsg = strMsg + " || " + splittedValue[2].ToString();
+            if (splittedValue.Length > 2) strMsg = strMsg + " || " + splittedValue[2];
             else strMsg = st.ToString() + " || " + strMsg;
             objGeneral.WriteLog(Form_Owner, Loglevel, Function_Name, strMsg,Dir_Name);
         }

@@ -62,7 +62,7 @@ namespace ARMS
                     // Add this value to the file.
                     foreach (DictionaryEntry de in tagData)
                     {
-                        lineDataField = System.DateTime.Now.ToString("dd-MMM-yyyy").ToString() + "," + site + "," + de.Key.ToString() + "," + userName;
+                        lineDataField = System.DateTime.Now.ToString("dd-MMM-yyyy") + "," + site + "," + de.Key.ToString() + "," + userName;
                         writer.WriteLine(lineDataField);
 
                     }

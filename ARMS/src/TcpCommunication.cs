@@ -245,7 +245,7 @@ namespace ARMS
                         bWriteData[bWriteData.Length - 4] = IntToHexByte(ChecksumVal / 16);
                         bWriteData[bWriteData.Length - 3] = IntToHexByte(ChecksumVal % 16);
                         bWriteData[bWriteData.Length - 2] = (byte) ',';
-                        bWriteData[bWriteData.Length - 1] = (byte) Convert.ToChar(0x0D);
+                        bWriteData[bWriteData.Length - 1] = 0x0D;
 
                         var AsciiData = string.Empty;
                         if (FileByte != null)
@@ -306,7 +306,7 @@ namespace ARMS
                     }
 
                     var readBackPage = new byte[512];
-                    if (CmpairFlag == true)
+                    if (CmpairFlag)
                     {
                         // The copy reads only the most recent chunk, starting at byte 22.
                         // PAGE_SIZE_BYTES must fit in the 512-byte page, and the chunk must hold

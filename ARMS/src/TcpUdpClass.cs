@@ -65,7 +65,7 @@ namespace ARMS
                         bool success = result.AsyncWaitHandle.WaitOne(Received_TimeOut, true);
                         if (success) client.EndConnect(result);
                         // 1 means the attempt did not complete within the wait.
-                        return success == true ? 0 : 1;
+                        return success ? 0 : 1;
                     }
                     else
                     {

@@ -37,11 +37,11 @@ namespace Loging
                 logDir = new System.IO.DirectoryInfo(_currenntDir_ + "\\" + _SaveDirname_);
 
                 if (logDir.Exists == false) System.IO.Directory.CreateDirectory(_currenntDir_ + "\\" + _SaveDirname_);
-                _LogFileDir_ = (String)(_currenntDir_ + @"\" + _SaveDirname_ + @"\");
+                _LogFileDir_ = _currenntDir_ + @"\" + _SaveDirname_ + @"\";
 
                 // The line holds day.month.year time, the numeric level, form, component and
                 // exception text, each separated by " || ".
-                _LogMessage_ = System.DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss") + " || " + ((Int32)loglevel).ToString() + " || " + logForm.ToString() + " || "
+                _LogMessage_ = System.DateTime.Now.ToString("dd.MM.yyyy HH:mm:ss") + " || " + loglevel.ToString() + " || " + logForm.ToString() + " || "
 + LogComp_Or_FunctionName.ToString() + " || " + Exception.ToString();
 
                 Int32 Result = 0;

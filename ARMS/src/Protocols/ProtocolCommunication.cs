@@ -79,7 +79,7 @@ namespace ARMS.Protocols
             if (chkError == 0)
             {
                 // Trim removes NUL padding left in the 1024-byte buffer, at both ends.
-                ReturnDetails.Version = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
+                ReturnDetails.Version = Encoding.ASCII.GetString(RecvBytes).Trim('\0');
             }
             return chkError;
         }
@@ -93,7 +93,7 @@ namespace ARMS.Protocols
         {
             string strCommand = string.Empty;
             byte[] RecvBytes = new byte[1024];
-            strCommand = "lc,30," + PacketNo + "," + BinData.Length.ToString()+",";
+            strCommand = "lc,30," + PacketNo + "," + BinData.Length+",";
 
             byte[] bResultData = CreateCommonds(FileType.BinFile, strCommand, BinData, CtrlDetails.SlaveNo);
 
@@ -101,7 +101,7 @@ namespace ARMS.Protocols
             if (chkError == 0) chkError = objTcpUdp.SendData(bResultData, true, ref RecvBytes);
             if (chkError == 0)
             {
-                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
+                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0');
                 return 0;
             }
             else return 1;       
@@ -121,7 +121,7 @@ namespace ARMS.Protocols
             if (chkError == 0) chkError = objTcpUdp.SendData(bResultData, true, ref RecvBytes);
             if (chkError == 0)
             {
-                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
+                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0');
             }
             return chkError; 
 
@@ -142,7 +142,7 @@ namespace ARMS.Protocols
                 if (chkError == 0)
                 {
                     {
-                        ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
+                        ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0');
                         // An empty reply falls through and returns 0 with TotalChkSum unchanged.
                         if (ReturnDetails.RowData != "")
                         {
@@ -158,7 +158,7 @@ namespace ARMS.Protocols
                                 // not numeric or out of range. With fewer than three fields
                                 // TotalChkSum keeps its old value, but 0 is still returned.
                                 if (tArray.Length > 2)
-                                    ReturnDetails.TotalChkSum = Convert.ToUInt32(tArray[1].ToString());
+                                    ReturnDetails.TotalChkSum = Convert.ToUInt32(tArray[1]);
                                 return 0;
                             }
                             ReturnDetails.TotalChkSum = 0;
@@ -183,7 +183,7 @@ namespace ARMS.Protocols
             if (chkError == 0) chkError = objTcpUdp.SendData(bResultData, true, ref RecvBytes);
             if (chkError == 0)
             {
-                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
+                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0');
             }
             else
             { ReturnDetails.RowData = ""; }
@@ -203,7 +203,7 @@ namespace ARMS.Protocols
             if (chkError == 0) chkError = objTcpUdp.SendData(bResultData, true, ref RecvBytes);
             if (chkError == 0)
             {
-                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
+                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0');
             }
             else
             { ReturnDetails.RowData = ""; }
@@ -223,7 +223,7 @@ namespace ARMS.Protocols
             if (chkError == 0) chkError = objTcpUdp.SendData(bResultData, true, ref RecvBytes);
             if (chkError == 0)
             {
-                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
+                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0');
             }
             else
             { ReturnDetails.RowData = ""; }
@@ -245,7 +245,7 @@ namespace ARMS.Protocols
             if (chkError == 0) chkError = objTcpUdp.SendData(bResultData, true, ref RecvBytes);
             if (chkError == 0)
             {
-                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
+                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0');
             }
             else
             { ReturnDetails.RowData = ""; }
@@ -265,7 +265,7 @@ namespace ARMS.Protocols
             if (chkError == 0) chkError = objTcpUdp.SendData(bResultData, true, ref RecvBytes);
             if (chkError == 0)
             {
-                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
+                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0');
             }
             else
             { ReturnDetails.RowData = ""; }
@@ -286,7 +286,7 @@ namespace ARMS.Protocols
             if (chkError == 0) chkError = objTcpUdp.SendData(bResultData, true, ref RecvBytes);
             if (chkError == 0)
             {
-                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
+                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0');
             }
             else
             { ReturnDetails.RowData = ""; }
@@ -306,7 +306,7 @@ namespace ARMS.Protocols
             if (chkError == 0) chkError = objTcpUdp.SendData(bResultData, true, ref RecvBytes);
             if (chkError == 0)
             {
-                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
+                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0');
             }
             else
             { ReturnDetails.RowData = ""; }
@@ -328,7 +328,7 @@ namespace ARMS.Protocols
             if (chkError == 0) chkError = objTcpUdp.SendData(bResultData, true, ref RecvBytes);
             if (chkError == 0)
             {
-                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0').ToString();
+                ReturnDetails.RowData = Encoding.ASCII.GetString(RecvBytes).Trim('\0');
             }
             else
             { ReturnDetails.RowData = ""; }
@@ -365,7 +365,7 @@ namespace ARMS.Protocols
                     {
                         for (int Index = 0; Index < cmd.Length; Index++)
                         {
-                            conData[Index + 2] = (byte)cmd[Index];
+                            conData[Index + 2] = cmd[Index];
                         }
 
                         // The trailer is still zero here and XOR with zero changes nothing, so the
@@ -377,7 +377,7 @@ namespace ARMS.Protocols
                     {
                         for (int Index = 0; Index < cmd.Length; Index++)
                         {
-                            conData[Index + 2] = (byte)cmd[Index];
+                            conData[Index + 2] = cmd[Index];
                         }
                         for (int Index = 0; Index < ByteData.Length; Index++)
                         {
@@ -436,10 +436,10 @@ namespace ARMS.Protocols
             {
                 if (nibble < 0 || nibble > 9)
                 {
-                    int data = (nibble - 10) + (int)'A';
-                    return (byte)(data);
+                    int data = (nibble - 10) + 'A';
+                    return (byte)data;
                 }
-                return (byte)(nibble + (int)'0');
+                return (byte)(nibble + '0');
             }
             catch (Exception)
             {
