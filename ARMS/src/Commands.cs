@@ -11,7 +11,6 @@ namespace ARMS
         public string GetChecksum(string CommandString)
         {
             int tmpChecksum = 0;
-            string valDil = string.Empty;
             int cmdlen = CommandString.Length;
             string[] cmdstr = new string[cmdlen];
             ASCIIEncoding ascii = new ASCIIEncoding();
@@ -41,8 +40,6 @@ namespace ARMS
             long return_val = 0;
             try
             {
-                long CMDLength = CMD.Length;
-
                 // Adds each two-hex-digit pair as one byte. For example, "0A0B" gives 10 + 11 =
                 // 21. An odd length makes Substring throw on the last pair.
                 for (int j = 0; j < CMD.Length; j = j + 2)
@@ -74,7 +71,6 @@ namespace ARMS
 
         public char HEX2ASCIIA(string hex)
         {
-            string retVal = string.Empty;
             Char tempChar = '\0';
             for (int i = 0; i < hex.Length; i = i + 2)
             {

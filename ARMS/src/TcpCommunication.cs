@@ -186,7 +186,6 @@ namespace ARMS
         public int NewSendCommand(string commandText, int Response_WaitTime, byte[] FileByte, ref string OutData,
             bool CmpairFlag)
         {
-            var outputDataBuffer = string.Empty;
 
             if (!tcpclnt.Connected)
                 Connect(Global.IPAddress, Global.PortNo, Response_WaitTime + 150);
@@ -332,14 +331,11 @@ namespace ARMS
                     // the logged reply is a single line.
                     mystr = asen.GetString(outStream).Replace("\0", "");
                     mystr = mystr.Replace("\r", "");
-                    if (mystr.Length > 3)
-                        mystr = mystr.Substring(0, mystr.Length);
                 }
 
-                catch (TimeoutException TE)
+                catch (TimeoutException)
                 {
-                    outputDataBuffer = "Connection Time Out";
-                    OutData = outputDataBuffer;
+                    OutData = "Connection Time Out";
                     // A failed exchange drops the client, so the next send opens a fresh
                     // connection.
                     DisposeFun();
@@ -349,8 +345,7 @@ namespace ARMS
                 {
                     Global.ErrorLog("TcpCommunication", (int) LogLevel.LOG_INFO, "TimeoutException : ", E,
                         "ERROR_LOG");
-                    outputDataBuffer = "Error in command : Check Parameter";
-                    OutData = outputDataBuffer;
+                    OutData = "Error in command : Check Parameter";
                     DisposeFun();
                     return -1;
                 }
@@ -359,8 +354,7 @@ namespace ARMS
                 return 1;
             }
             DisposeFun();
-            outputDataBuffer = "TCP error.";
-            OutData = outputDataBuffer;
+            OutData = "TCP error.";
             return -1;
         }
 
@@ -413,17 +407,17 @@ namespace ARMS
                 // it.
                 ResetWaitTimeout();
             }
-            catch (SocketException ex1)
+            catch (SocketException)
             {
                 timedOut = true;
                 IncreaseWaitTimeout();
             }
-            catch (IOException ex)
+            catch (IOException)
             {
                 timedOut = true;
                 IncreaseWaitTimeout();
             }
-            catch (Exception ex2)
+            catch (Exception)
             {
                 timedOut = true;
                 IncreaseWaitTimeout();
@@ -453,7 +447,7 @@ namespace ARMS
                 Checksum_Temp = Checksum_Temp & 0xFF;
                 CheckSum_Data = Checksum_Temp.ToString("X2");
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 CheckSum_Data = string.Empty;
             }
@@ -472,7 +466,7 @@ namespace ARMS
 
                 return (byte) d;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return 0;
             }

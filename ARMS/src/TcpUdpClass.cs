@@ -116,7 +116,6 @@ namespace ARMS
 		{		
 			try
 			{
-				string strResponse;
 				if (client.Connected)
 				{	//Send Data
 					CmdData=string.Empty;
@@ -143,10 +142,6 @@ namespace ARMS
 						objlog.WriteLog("SendCMD",Log.LOG_INFO,"RecvDATA",LogStr,"CMD_LOG");
 						return 0;
 					}
-				}
-				else
-				{
-					strResponse="Connection Fail";
 				}
 			}						    
 			catch(SocketException ex)

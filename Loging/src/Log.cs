@@ -24,7 +24,6 @@ namespace Loging
         {
             try
             {
-                String _SaveDirname_ = Save_DirName;
                 String _currenntDir_ = string.Empty, _LogFileDir_ = string.Empty , _LogFileName_ = string.Empty , _LogMessage_ = string.Empty;
 
                 _currenntDir_ = System.Environment.CurrentDirectory;
@@ -34,10 +33,10 @@ namespace Loging
 
                 if (logDir.Exists == false) System.IO.Directory.CreateDirectory(_currenntDir_);
 
-                logDir = new System.IO.DirectoryInfo(_currenntDir_ + "\\" + _SaveDirname_);
+                logDir = new System.IO.DirectoryInfo(_currenntDir_ + "\\" + Save_DirName);
 
-                if (logDir.Exists == false) System.IO.Directory.CreateDirectory(_currenntDir_ + "\\" + _SaveDirname_);
-                _LogFileDir_ = _currenntDir_ + @"\" + _SaveDirname_ + @"\";
+                if (logDir.Exists == false) System.IO.Directory.CreateDirectory(_currenntDir_ + "\\" + Save_DirName);
+                _LogFileDir_ = _currenntDir_ + @"\" + Save_DirName + @"\";
 
                 // The line holds day.month.year time, the numeric level, form, component and
                 // exception text, each separated by " || ".

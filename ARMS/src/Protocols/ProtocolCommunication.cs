@@ -346,7 +346,7 @@ namespace ARMS.Protocols
 
                 try
                 {
-                    string sCRC = string.Empty; byte[] CRC = new byte[2];
+                    byte[] CRC = new byte[2];
                     // Encoding.Default is the system ANSI code page, so non-ASCII command text
                     // depends on the machine.
                     byte[] cmd = System.Text.Encoding.Default.GetBytes(commandText);
@@ -371,7 +371,7 @@ namespace ARMS.Protocols
                         // The trailer is still zero here and XOR with zero changes nothing, so the
                         // checksum covers only '$', slave and command. Example: slave 1 with "W,"
                         // gives an 8-byte frame.
-                        sCRC = GetCRCByByte(conData, conData.Length, ref CRC);
+                        GetCRCByByte(conData, conData.Length, ref CRC);
                     }
                     else
                     {
@@ -387,7 +387,7 @@ namespace ARMS.Protocols
                         // The comma is written before the checksum so it is included; length - 4
                         // stops just before the checksum characters.
                         conData[conData.Length - 5] = Convert.ToByte(',');
-                        sCRC = GetCRCByByte(conData, conData.Length - 4, ref CRC);
+                        GetCRCByByte(conData, conData.Length - 4, ref CRC);
                     }
 
                     int crcValue = CRC[0]; crcValue = crcValue & 0xff;
