@@ -114,8 +114,8 @@ namespace ARMS
                     if (Global.TIME_OUT)
                         break;
 
-                    // The byte count is CommandString.Length, which is correct because ASCII encodes one
-                    // byte per char.
+                    // The byte count is CommandString.Length, which is correct because ASCII
+                    // encodes one byte per char.
                     stream.Write(System.Text.Encoding.ASCII.GetBytes(CommandString), 0, CommandString.Length);
                     stream.Flush();
 
